@@ -35,10 +35,10 @@ public class CarriageController : MonoBehaviour {
 	}
 	
 	void FixedUpdate () {
-		// Replay starts once the train's write index has reached carriageDelay.
+		// Replay starts once the train's write index has reached carriageDelay, and reads carriageDelay slots behind it.
 		if (trainIndex >= carriageDelay){
 			isFollowing = true;
-			carriageIndex = trainIndex;
+			carriageIndex = trainIndex - carriageDelay;
 		
 
 		}
