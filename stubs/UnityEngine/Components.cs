@@ -115,10 +115,9 @@ namespace UnityEngine
             foreach (var (a, b) in entered)
             {
                 string message = a is Collider2D ? "OnTriggerEnter2D" : "OnTriggerEnter";
-                foreach (var behaviour in a.gameObject.components.OfType<MonoBehaviour>().ToArray())
-                    PlayerLoop.Send(behaviour, message, b);
-                foreach (var behaviour in b.gameObject.components.OfType<MonoBehaviour>().ToArray())
-                    PlayerLoop.Send(behaviour, message, a);
+                foreach (var (self, other) in new[] { (a, b), (b, a) })
+                    foreach (var behaviour in self.gameObject.components.OfType<MonoBehaviour>().ToArray())
+                        PlayerLoop.Send(behaviour, message, other);
             }
         }
     }
