@@ -46,9 +46,8 @@ public static class Game
         tree.AddComponent<SpriteBillboardScript>().onlyRotateOnY = true;
         var building = Make("building", prefabs, Vector3.zero);
         Make("tree spawner", building.transform, Vector3.zero).AddComponent<TreeSpawnScript>().plants = new[] { tree };
-        var cloud = Make("cloud", prefabs, Vector3.zero, tag: "cloud");
+        var cloud = Make("cloud", prefabs, Vector3.zero, 3, "cloud");
         cloud.AddComponent<Rigidbody>();
-        cloud.AddComponent<Collider2D>().radius = 3;
         var drift = cloud.AddComponent<CloudController>();
         drift.minCloudSpeed = 1;
         drift.maxCloudSpeed = 3;

@@ -34,7 +34,7 @@ public class CloudController : MonoBehaviour {
 		
 	}
 
-	void OnTriggerEnter2D(Collider2D other){
+	void OnTriggerEnter(Collider other){
 		if(other.tag=="cloud"){
 			Destroy(gameObject);
 		}

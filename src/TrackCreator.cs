@@ -296,6 +296,9 @@ public class TrackCreator : MonoBehaviour
     /// </summary>
     void DeleteTile()
     {
+        // The start station, tile 0, stays.
+        if (currentTile <= 1)
+            return;
         deleteSound.Play();
 
         currentTile -= 1;
@@ -307,6 +310,11 @@ public class TrackCreator : MonoBehaviour
         // Clearing the slot lets CheckForTile accept this cell again.
         placedPositions[currentTile] = Vector3.zero;
         direction = placedDirections[currentTile];
+        // A removed station spawns no train.
+        stationLPositions.Remove(transform.position);
+        stationUPositions.Remove(transform.position);
+        stationRPositions.Remove(transform.position);
+        stationDPositions.Remove(transform.position);
 
 
 

@@ -79,8 +79,10 @@ public class TrainController : MonoBehaviour {
 			}
 		}
 
-		if(transform.rotation != previousRotation)
+		if(transform.rotation != previousRotation){
 			cc.GetNewRotation(transform.position,transform.rotation);
+			previousRotation = transform.rotation;
+		}
 
 	}
 

@@ -61,6 +61,11 @@ public class JobTests
         Play("right", "right", "right", "right", "right");
         Assert.Equal(4, Named("straight(Clone)").Length);
         Near(new Vector3(50, 0, 0), Cursor);
+        Assert.DoesNotContain("Exception", Play("backspace", "backspace", "right", "backspace", "backspace"));
+        Assert.Single(Named("station(Clone)"));
+        Near(new Vector3(10, 0, 0), Cursor);
+        Play(new[] { "s", "backspace" }.Concat(Loop).ToArray());
+        Assert.Equal(2, Object.FindObjectsOfType<TrainController>().Length);
     }
 
     [Fact]

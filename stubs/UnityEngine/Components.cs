@@ -16,11 +16,6 @@ namespace UnityEngine
         public float radius = 0.5f;
     }
 
-    public class Collider2D : Component
-    {
-        public float radius = 0.5f;
-    }
-
     public class AudioSource : Behaviour
     {
         public void Play() => Console.WriteLine(gameObject.name + " plays its sound");
@@ -62,7 +57,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        static HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
             Object.FindObjectsOfType<Collider>().Where(c => (layerMask >> c.gameObject.layer & 1) != 0 && (c.transform.position - position).magnitude <= radius + c.radius).ToArray();
@@ -85,27 +80,22 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
-        static float Radius(Component c) => c is Collider sphere ? sphere.radius : ((Collider2D)c).radius;
-
-        // Moves the bodies, then sends OnTriggerEnter (OnTriggerEnter2D in the x-y plane) to both
-        // objects of each pair that starts to overlap, where at least one has a Rigidbody.
+        // Moves the bodies, then sends OnTriggerEnter to both objects of each pair that starts to
+        // overlap, where at least one has a Rigidbody.
         internal static void Step()
         {
             foreach (var body in Object.FindObjectsOfType<Rigidbody>())
                 body.transform.position += body.velocity * Time.deltaTime;
-            var colliders = Object.FindObjectsOfType<Component>().Where(c => c is Collider || c is Collider2D).ToArray();
-            var now = new HashSet<(Component, Component)>();
-            var entered = new List<(Component, Component)>();
+            var colliders = Object.FindObjectsOfType<Collider>();
+            var now = new HashSet<(Collider, Collider)>();
+            var entered = new List<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
-                    Component a = colliders[i], b = colliders[j];
-                    if (a.GetType() != b.GetType() || a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null)
+                    Collider a = colliders[i], b = colliders[j];
+                    if (a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null)
                         continue;
-                    Vector3 apart = a.transform.position - b.transform.position;
-                    if (a is Collider2D)
-                        apart.z = 0;
-                    if (apart.magnitude > Radius(a) + Radius(b))
+                    if ((a.transform.position - b.transform.position).magnitude > a.radius + b.radius)
                         continue;
                     now.Add((a, b));
                     if (!touching.Contains((a, b)))
@@ -114,10 +104,9 @@ namespace UnityEngine
             touching = now;
             foreach (var (a, b) in entered)
             {
-                string message = a is Collider2D ? "OnTriggerEnter2D" : "OnTriggerEnter";
                 foreach (var (self, other) in new[] { (a, b), (b, a) })
                     foreach (var behaviour in self.gameObject.components.OfType<MonoBehaviour>().ToArray())
-                        PlayerLoop.Send(behaviour, message, other);
+                        PlayerLoop.Send(behaviour, "OnTriggerEnter", other);
             }
         }
     }
