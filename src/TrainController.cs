@@ -59,8 +59,8 @@ public class TrainController : MonoBehaviour {
 			} else {
 				// Steers at the next connector at the train's own height, so the train never
 				// pitches.
-				Vector3 spawnPosition = new Vector3 (destinationNode.position.x, transform.position.y, destinationNode.position.z);
-				transform.LookAt (spawnPosition);
+				Vector3 lookTarget = new Vector3 (destinationNode.position.x, transform.position.y, destinationNode.position.z);
+				transform.LookAt (lookTarget);
 				rb.velocity = transform.TransformDirection (Vector3.forward * speed);
 			}
 		} else if (isAtStation == true) {
