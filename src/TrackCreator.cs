@@ -352,33 +352,33 @@ public class TrackCreator : MonoBehaviour
 
         
 
-		foreach(Vector3 go in stationLPositions){
-            Vector3 spawnPosition = new Vector3(go.x,go.y+trainY,go.z);
+		foreach(Vector3 stationPosition in stationLPositions){
+            Vector3 spawnPosition = new Vector3(stationPosition.x,stationPosition.y+trainY,stationPosition.z);
             
             Instantiate(trainHorizontal, spawnPosition, Quaternion.Euler(0,270,0));
 
         }
 
-        foreach (Vector3 go in stationUPositions)
+        foreach (Vector3 stationPosition in stationUPositions)
         {
-            Vector3 spawnPosition = new Vector3(go.x, go.y + trainY, go.z);
+            Vector3 spawnPosition = new Vector3(stationPosition.x, stationPosition.y + trainY, stationPosition.z);
             
             Instantiate(trainVertical, spawnPosition, trainVertical.transform.rotation);
 
         }
 
-        foreach (Vector3 go in stationRPositions)
+        foreach (Vector3 stationPosition in stationRPositions)
         {
-            Vector3 spawnPosition = new Vector3(go.x, go.y + trainY, go.z);
+            Vector3 spawnPosition = new Vector3(stationPosition.x, stationPosition.y + trainY, stationPosition.z);
             
             Instantiate(trainHorizontal, spawnPosition, trainHorizontal.transform.rotation);
 
         }
 
 
-        foreach (Vector3 go in stationDPositions)
+        foreach (Vector3 stationPosition in stationDPositions)
         {
-            Vector3 spawnPosition = new Vector3(go.x, go.y + trainY, go.z);
+            Vector3 spawnPosition = new Vector3(stationPosition.x, stationPosition.y + trainY, stationPosition.z);
             Instantiate(trainVertical, spawnPosition, Quaternion.Euler(0, 180, 0));
 
         }
