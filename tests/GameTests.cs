@@ -1,4 +1,4 @@
-// One test a job, run through the example's scene and player with the words a user gives it.
+// Tests of the game, each run through the example's scene and player with the words a user gives it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class GameTests
 {
     static readonly string[] Loop = { "right", "up", "left", "left", "s", "down", "wait:1" };
 
